@@ -62,42 +62,42 @@ namespace Plugin
                 .Enrich.WithProperty("SourceName", Consts.SourceName)
                 .Enrich.WithProperty("ReleaseVersion", Consts.ReleaseVersion)
                 .Enrich.WithProperty("ReleaseType", Consts.ReleaseType)
-                .WriteTo.Sentry(item =>
+                .WriteTo.Sentry(options =>
                 {
-                    item.Dsn = Consts.SentryDsn;
-                    item.SendDefaultPii = true;
-                    item.StackTraceMode = Sentry.StackTraceMode.Enhanced;
-                    item.MaxBreadcrumbs = 200;
+                    options.Dsn = Consts.SentryDsn;
+                    options.SendDefaultPii = true;
+                    options.StackTraceMode = Sentry.StackTraceMode.Enhanced;
+                    options.MaxBreadcrumbs = 200;
                     
-                    item.Environment = Consts.ReleaseType;
-                    item.Release = Consts.ReleaseVersion;
+                    options.Environment = Consts.ReleaseType;
+                    options.Release = Consts.ReleaseVersion;
                     
-                    item.MinimumBreadcrumbLevel = Serilog.Events.LogEventLevel.Information;
-                    item.MinimumEventLevel = Serilog.Events.LogEventLevel.Warning;
+                    options.MinimumBreadcrumbLevel = Serilog.Events.LogEventLevel.Information;
+                    options.MinimumEventLevel = Serilog.Events.LogEventLevel.Warning;
 
                     // Tags are read once, when the logger is built; a terminal or restaurant
                     // change afterwards is not reflected.
-                    AddIikoTags(item);
+                    AddIikoTags(options);
                 })
                 .WriteTo.IikoSink()
                 .CreateLogger();
         }
 
-        private static void AddIikoTags(Sentry.Serilog.SentrySerilogOptions item)
+        private static void AddIikoTags(Sentry.Serilog.SentrySerilogOptions options)
         {
             var terminal = PluginContext.Operations.GetHostTerminal();
             // Each lookup may return null, in which case the tag value is null rather than the
             // call throwing.
-            item.DefaultTags.Add("TerminalId",terminal?.Id.ToString());
-            item.DefaultTags.Add("TerminalName",terminal?.Name);
+            options.DefaultTags.Add("TerminalId",terminal?.Id.ToString());
+            options.DefaultTags.Add("TerminalName",terminal?.Name);
             var terminalsGroup = PluginContext.Operations.GetHostTerminalsGroup();
-            item.DefaultTags.Add("TerminalsGroupId",terminalsGroup?.Id.ToString());
-            item.DefaultTags.Add("TerminalsGroupName",terminalsGroup?.Name);
+            options.DefaultTags.Add("TerminalsGroupId",terminalsGroup?.Id.ToString());
+            options.DefaultTags.Add("TerminalsGroupName",terminalsGroup?.Name);
             var host = PluginContext.Operations.GetHostRestaurant();
-            item.DefaultTags.Add("RestaurantName",host?.Name);
-            item.DefaultTags.Add("DepartmentCode",host?.DepartmentCode);
-            item.DefaultTags.Add("CompanyName",host?.CompanyName);
-            item.DefaultTags.Add("DepartmentId",host?.DepartmentId.ToString());
+            options.DefaultTags.Add("RestaurantName",host?.Name);
+            options.DefaultTags.Add("DepartmentCode",host?.DepartmentCode);
+            options.DefaultTags.Add("CompanyName",host?.CompanyName);
+            options.DefaultTags.Add("DepartmentId",host?.DepartmentId.ToString());
         }
 
         public void Dispose()
